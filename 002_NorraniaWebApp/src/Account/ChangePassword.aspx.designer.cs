@@ -1,0 +1,7 @@
+namespace Norrania.WebApp.Account
+{
+    public partial class ChangePassword
+    {
+        protected global::System.Web.UI.WebControls.ChangePassword ChangeUserPassword;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Norrania.WebApp
+{
+    public partial class _Default
+    {
+        protected global::System.Web.UI.WebControls.LoginView HeadLoginView;
+    }
+}

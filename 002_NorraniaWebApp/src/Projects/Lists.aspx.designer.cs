@@ -1,0 +1,7 @@
+namespace Norrania.WebApp.Projects
+{
+    public partial class Lists
+    {
+        protected global::System.Web.UI.WebControls.GridView gv;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Norrania.WebApp.Security
+{
+    public partial class addUser
+    {
+        protected global::System.Web.UI.WebControls.CreateUserWizard createUser;
+    }
+}

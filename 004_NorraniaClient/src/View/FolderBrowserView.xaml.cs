@@ -1,0 +1,12 @@
+namespace NorraniaClient.View {
+    using System.Windows.Controls;
+    
+    public partial class FolderBrowserView : UserControl {
+        /// <summary>
+        /// Loads the XAML layout, creating the named list view and working border.
+        /// </summary>
+        public FolderBrowserView() {
+			this.InitializeComponent();
+        }
+    }
+}
