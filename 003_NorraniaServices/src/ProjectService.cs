@@ -5,6 +5,7 @@ namespace Norrania.Services
     using System.Text.RegularExpressions;
     using Norrania.Entities;
     using Norrania.Repositories;
+    using Norrania.Repositories.SqlClient;
 
     /// <summary>
     /// Thin layer over the project repository that turns its integer results into booleans or
@@ -17,6 +18,11 @@ namespace Norrania.Services
         public ProjectService(IProjectRepository repository)
         {
             _repository = repository;
+        }
+
+        public ProjectService(bool isOnAzure)
+            : this(new ProjectRepository { IsOnAzure = isOnAzure })
+        {
         }
 
         public void PublishProject(AzureSyncProject project)
