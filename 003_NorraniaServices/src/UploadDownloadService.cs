@@ -129,6 +129,7 @@ namespace Norrania.Services
                 File.Delete(tempFile);
                 blob.FetchAttributes();
                 blob.Metadata["LastModifiedUtcTicks"] = File.GetLastWriteTimeUtc(targetFile).Ticks.ToString();
+                blob.SetMetadata();
             }
             catch (StorageException exc)
             {
