@@ -1,13 +1,15 @@
 #!/usr/bin/env bash
-# Installs what is missing, starts Azurite, builds everything and runs all the tests, then stops
-# what it started.
+# Installs what is missing, builds everything, starts Azurite and the SQL Server stand-in, runs
+# all the tests, then stops what it started.
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
 "$root/scripts/setup.sh"
 
 AZURITE_PORT=${AZURITE_PORT:-10000}
+SQL_PORT=${SQL_PORT:-1433}
 export AZURITE_ACCOUNTS="norrania:bm9ycmFuaWEtYXp1cml0ZS10ZXN0LWtleS0wMDAwMDA="
 export AZURE_BLOB_ENDPOINT="http://127.0.0.1:$AZURITE_PORT/{0}"
+export ProjectsDb="Data Source=127.0.0.1,$SQL_PORT;Initial Catalog=Norrania;User ID=norrania;Password=norrania"
 
 run=$(mktemp -d)
 pids=()
@@ -23,6 +25,10 @@ pids+=($!)
 wait_port "$AZURITE_PORT"
 
 dotnet build "$root/Norrania.sln" -nologo -v q
+mono "$root/stubs/SqlServer/bin/Debug/net48/SqlServer.exe" "$SQL_PORT" "$run/norrania.db" \
+    "$root/001_NorraniaRepositories/sql/Projects.sql" >"$run/sqlserver.log" 2>&1 &
+pids+=($!)
+wait_port "$SQL_PORT"
 set +e
 dotnet test "$root/tests/Norrania.Tests" --no-build -nologo 2>&1 | tee "$run/test.log"
 status=${PIPESTATUS[0]}
