@@ -18,6 +18,7 @@ namespace Norrania.Stubs.SqlServer
             var database = new Database(args.Length > 1 ? args[1] : "norrania.db");
             foreach (string script in args.Skip(2))
                 database.RunScript(File.ReadAllText(script));
+            var procedures = new StoredProcedures(database);
 
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
@@ -25,7 +26,7 @@ namespace Norrania.Stubs.SqlServer
             while (true)
             {
                 TcpClient client = listener.AcceptTcpClient();
-                new Thread(() => new TdsSession(client, database).Run()) { IsBackground = true }.Start();
+                new Thread(() => new TdsSession(client, database, procedures).Run()) { IsBackground = true }.Start();
             }
         }
     }

@@ -22,11 +22,11 @@ namespace Norrania.Stubs.SqlServer
         private readonly StoredProcedures _procedures;
         private Stream _stream;
 
-        public TdsSession(TcpClient client, Database database)
+        public TdsSession(TcpClient client, Database database, StoredProcedures procedures)
         {
             _client = client;
             _database = database;
-            _procedures = new StoredProcedures(database);
+            _procedures = procedures;
         }
 
         public void Run()
@@ -235,10 +235,9 @@ namespace Norrania.Stubs.SqlServer
                 }
                 else
                 {
-                    int recordsAffected = -1;
-                    List<Result> results = new List<Result>();
-                    status = _procedures.Call(name, parameters.ToDictionary(p => p.Key, p => p.Value, StringComparer.OrdinalIgnoreCase), results, ref recordsAffected);
-                    WriteResults(w, results, recordsAffected);
+                    var results = new List<Result>();
+                    status = _procedures.Call(name, parameters.ToDictionary(p => p.Key, p => p.Value, StringComparer.OrdinalIgnoreCase), results);
+                    WriteResults(w, results, -1);
                 }
                 w.Write((byte)0x79);
                 w.Write(status);

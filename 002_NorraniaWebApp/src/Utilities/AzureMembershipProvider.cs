@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Reflection;
 using System.Web.Security;
 using Microsoft.WindowsAzure.ServiceRuntime;
@@ -24,8 +25,13 @@ namespace Norrania.WebApp.Utilities
             // to be the SQL Azure connection string.
             FieldInfo connectionStringField = GetType().BaseType.GetField("_sqlConnectionString", BindingFlags.Instance | BindingFlags.NonPublic);
             // The base Initialize must run first; it would otherwise set the field from config
-            // again. The field name is private, so a base class change makes GetField return null.
-            connectionStringField.SetValue(this, RoleEnvironment.GetConfigurationSettingValue("ProjectsDb"));
+            // again. .NET names the field _sqlConnectionString (a string); Mono names it
+            // connectionString (a ConnectionStringSettings).
+            if (connectionStringField != null)
+                connectionStringField.SetValue(this, RoleEnvironment.GetConfigurationSettingValue("ProjectsDb"));
+            else
+                GetType().BaseType.GetField("connectionString", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(this, new ConnectionStringSettings("ProjectsDb", RoleEnvironment.GetConfigurationSettingValue("ProjectsDb"), "System.Data.SqlClient"));
         }
     }
 }

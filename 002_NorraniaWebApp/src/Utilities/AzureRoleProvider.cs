@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Reflection;
 using System.Web.Security;
 using Microsoft.WindowsAzure.ServiceRuntime;
@@ -22,9 +23,14 @@ namespace Norrania.WebApp.Utilities
             // Update the private connection string field in the base class
             // to be the SQL Azure connection string.
             FieldInfo connectionStringField = GetType().BaseType.GetField("_sqlConnectionString", BindingFlags.Instance | BindingFlags.NonPublic);
-            // Runs after the base Initialize, which would otherwise set the private field from
-            // config again; GetField returns null if the field is renamed.
-            connectionStringField.SetValue(this, RoleEnvironment.GetConfigurationSettingValue("ProjectsDb"));
+            // The base Initialize must run first; it would otherwise set the field from config
+            // again. .NET names the field _sqlConnectionString (a string); Mono names it
+            // connectionString (a ConnectionStringSettings).
+            if (connectionStringField != null)
+                connectionStringField.SetValue(this, RoleEnvironment.GetConfigurationSettingValue("ProjectsDb"));
+            else
+                GetType().BaseType.GetField("connectionString", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(this, new ConnectionStringSettings("ProjectsDb", RoleEnvironment.GetConfigurationSettingValue("ProjectsDb"), "System.Data.SqlClient"));
         }
     }
 }
