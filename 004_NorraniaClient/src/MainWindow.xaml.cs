@@ -30,6 +30,14 @@ namespace NorraniaClient {
         public MainWindow() {
             this.InitializeComponent();
 
+            // Les lignes du journal (Trace, transmises par WpfListener) arrivent de tous les threads.
+            Messenger.Default.Register<AddLogMessage>(this,
+                message => this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.lbLog.Items.Add(string.Format("{0:T} [{1}] {2}", DateTime.Now, message.Category, message.LogMessage)))));
+            // Demande de confirmation : la réponse Oui/Non est rendue à l'émetteur.
+            Messenger.Default.Register<ShowDialogMessage>(this,
+                message => message.ProcessCallback(MessageBox.Show(this, message.Content, this.Title, MessageBoxButton.YesNo) == MessageBoxResult.Yes));
+
 			Trace.WriteLine(ResourceLocalizer.Current["MainWindow_Demarrage"], "Verbose");
 
             // Pour pouvoir changer l'interface à partir d'un Thread non pricipal

@@ -1,8 +1,9 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Norrania.Entities;
 using Norrania.Services;
 using NorraniaClient.Messaging;
@@ -13,9 +14,65 @@ namespace NorraniaClient.ViewModel
 {
     public class MainWindowViewModel: WorkingViewModelBase
     {
+        public const string ProjectsPropertyName = "Projects";
+        public const string SelectedProjectPropertyName = "SelectedProject";
+
         private AzureUser _user;
         private ICommand _showAccountEditorViewCommand;
+        private ICommand _showSettingsViewCommand;
         private ICommand _deleteCommand;
+        private ObservableCollection<AzureSyncProjectViewModel> _projects;
+        private AzureSyncProjectViewModel _selectedProject;
+
+        public MainWindowViewModel()
+        {
+            if (IsInDesignMode) return;
+            Messenger.Default.Register<SyncProjectCollectionChangedMessage>(this, SyncProjectCollectionChanged);
+            _user = new AzureUserService().LoadUser();
+            LoadProjects();
+        }
+
+        /// <summary>
+        /// The saved user's projects; the first one is selected.
+        /// </summary>
+        public ObservableCollection<AzureSyncProjectViewModel> Projects
+        {
+            get { return _projects; }
+            private set
+            {
+                if (_projects == value) return;
+                _projects = value;
+                RaisePropertyChanged(ProjectsPropertyName);
+            }
+        }
+
+        public AzureSyncProjectViewModel SelectedProject
+        {
+            get { return _selectedProject; }
+            set
+            {
+                if (_selectedProject == value) return;
+                _selectedProject = value;
+                RaisePropertyChanged(SelectedProjectPropertyName);
+            }
+        }
+
+        private void LoadProjects()
+        {
+            Projects = new ObservableCollection<AzureSyncProjectViewModel>(_user.Projects.Select(project => new AzureSyncProjectViewModel(project)));
+            SelectedProject = Projects.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Gets the ShowSettingsViewCommand.
+        /// </summary>
+        public ICommand ShowSettingsViewCommand
+        {
+            get {
+                if (_showSettingsViewCommand == null) _showSettingsViewCommand = new RelayCommand(() => Messenger.Default.Send(new NavigateToMessage(ApplicationView.SettingsView)));
+                return _showSettingsViewCommand;
+            }
+        }
 
         /// <summary>
         /// Gets the ShowAccountEditorViewCommand.
@@ -50,7 +107,13 @@ namespace NorraniaClient.ViewModel
         }
         public void ExecuteDeleteCommand()
         {
-            if (!CanExecuteDeleteCommand()) return;
+            if (!CanExecuteDeleteCommand() || SelectedProject == null) return;
+            AzureSyncProject project = SelectedProject.Project;
+            Messenger.Default.Send(new ShowDialogMessage(string.Format(ResourceLocalizer.Current["MainWindowViewModel_ConfirmerSuppression"], project.FriendlyName), result =>
+                {
+                    if (result == true)
+                        Messenger.Default.Send(new SyncProjectCollectionChangedMessage(this) { Project = project, Action = CollectionChangedAction.Delete });
+                }));
         }
         public bool CanExecuteDeleteCommand()
         {
@@ -92,6 +155,7 @@ namespace NorraniaClient.ViewModel
             userService.Save(user);
             // _user keeps the copy that was just saved.
             _user = user;
+            LoadProjects();
         }
     }
 }
