@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
-using Mono.Data.Sqlite;
 
 namespace Norrania.Stubs.SqlServer
 {
@@ -192,7 +191,7 @@ namespace Norrania.Stubs.SqlServer
                 }
                 Done(w, 0xFD, recordsAffected >= 0 ? DoneCount : (ushort)0, Math.Max(recordsAffected, 0));
             }
-            catch (SqliteException exc)
+            catch (Exception exc)
             {
                 Error(w, exc.Message);
                 Done(w, 0xFD, DoneError, 0);
@@ -201,31 +200,31 @@ namespace Norrania.Stubs.SqlServer
 
         private void Rpc(BinaryReader r, BinaryWriter w)
         {
-            SkipAllHeaders(r);
-            string name;
-            ushort nameLength = r.ReadUInt16();
-            if (nameLength == 0xFFFF)
-            {
-                ushort procId = r.ReadUInt16();
-                name = procId == 10 ? "sp_executesql" : "proc " + procId;
-            }
-            else
-            {
-                name = Encoding.Unicode.GetString(r.ReadBytes(nameLength * 2));
-            }
-            r.ReadUInt16(); // option flags
-            var parameters = new List<KeyValuePair<string, object>>();
-            while (r.BaseStream.Position < r.BaseStream.Length)
-            {
-                byte b = r.ReadByte();
-                if (b == 0x80 || b == 0xFF) break; // a second RPC in the same request is not sent by SqlClient's callers here
-                string paramName = Encoding.Unicode.GetString(r.ReadBytes(b * 2));
-                r.ReadByte(); // status flags
-                parameters.Add(new KeyValuePair<string, object>(paramName, ReadValue(r)));
-            }
-
             try
             {
+                SkipAllHeaders(r);
+                string name;
+                ushort nameLength = r.ReadUInt16();
+                if (nameLength == 0xFFFF)
+                {
+                    ushort procId = r.ReadUInt16();
+                    name = procId == 10 ? "sp_executesql" : "proc " + procId;
+                }
+                else
+                {
+                    name = Encoding.Unicode.GetString(r.ReadBytes(nameLength * 2));
+                }
+                r.ReadUInt16(); // option flags
+                var parameters = new List<KeyValuePair<string, object>>();
+                while (r.BaseStream.Position < r.BaseStream.Length)
+                {
+                    byte b = r.ReadByte();
+                    if (b == 0x80 || b == 0xFF) break; // SqlClient's callers here send one RPC a request
+                    string paramName = Encoding.Unicode.GetString(r.ReadBytes(b * 2));
+                    r.ReadByte(); // status flags
+                    parameters.Add(new KeyValuePair<string, object>(paramName, ReadValue(r)));
+                }
+
                 int status = 0;
                 if (string.Equals(name, "sp_executesql", StringComparison.OrdinalIgnoreCase))
                 {
@@ -245,8 +244,6 @@ namespace Norrania.Stubs.SqlServer
             }
             catch (Exception exc)
             {
-                if (!(exc is SqliteException) && !(exc is InvalidOperationException))
-                    throw;
                 Error(w, exc.Message);
                 Done(w, 0xFE, DoneError, 0);
             }
