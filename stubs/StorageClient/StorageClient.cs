@@ -32,6 +32,11 @@ namespace Microsoft.WindowsAzure.StorageClient
 
         public StorageErrorCode ErrorCode { get; private set; }
 
+        internal static void Run(Action call)
+        {
+            Run(() => { call(); return 0; });
+        }
+
         internal static T Run<T>(Func<T> call)
         {
             try
@@ -209,22 +214,22 @@ namespace Microsoft.WindowsAzure.StorageClient
 
         public void UploadFromStream(Stream source)
         {
-            StorageException.Run(() => { _blob.UploadFromStream(source); return 0; });
+            StorageException.Run(() => _blob.UploadFromStream(source));
         }
 
         public void DownloadToFile(string fileName)
         {
-            StorageException.Run(() => { _blob.DownloadToFile(fileName, FileMode.Create); return 0; });
+            StorageException.Run(() => _blob.DownloadToFile(fileName, FileMode.Create));
         }
 
         public void FetchAttributes()
         {
-            StorageException.Run(() => { _blob.FetchAttributes(); return 0; });
+            StorageException.Run(() => _blob.FetchAttributes());
         }
 
         public void SetMetadata()
         {
-            StorageException.Run(() => { _blob.SetMetadata(); return 0; });
+            StorageException.Run(() => _blob.SetMetadata());
         }
 
         public bool DeleteIfExists()
