@@ -58,14 +58,21 @@ namespace Norrania.Tests
 
         public static WebSite Register(string userName, string password)
         {
-            var site = new WebSite().Get("Account/Register.aspx");
-            return site.Post(new Dictionary<string, string>
+            return new WebSite().Get("Account/Register.aspx").CreateUser(userName, password);
+        }
+
+        /// <summary>
+        /// Fills and posts the create-user wizard of the current page.
+        /// </summary>
+        public WebSite CreateUser(string userName, string password)
+        {
+            return Post(new Dictionary<string, string>
             {
-                { site.Field("UserName"), userName },
-                { site.Field("$Password"), password },
-                { site.Field("ConfirmPassword"), password },
-                { site.Field("Email"), userName + "@exemple.fr" }
-            }, site.Field("StepNextButtonButton"));
+                { Field("UserName"), userName },
+                { Field("$Password"), password },
+                { Field("ConfirmPassword"), password },
+                { Field("Email"), userName + "@exemple.fr" }
+            }, Field("StepNextButtonButton"));
         }
 
         public static string NewUserName()

@@ -45,14 +45,8 @@ namespace Norrania.Tests
         {
             var site = new WebSite().Get("Account/Login.aspx?ReturnUrl=" + WebUtility.UrlEncode("http://ailleurs.exemple/"));
             Assert.Contains("Register.aspx?ReturnUrl=http%3a%2f%2failleurs.exemple%2f", site.Html);
-            site.Get("Account/Register.aspx?ReturnUrl=" + WebUtility.UrlEncode("http://ailleurs.exemple/"));
-            site.Post(new Dictionary<string, string>
-            {
-                { site.Field("UserName"), WebSite.NewUserName() },
-                { site.Field("$Password"), Password },
-                { site.Field("ConfirmPassword"), Password },
-                { site.Field("Email"), "a@exemple.fr" }
-            }, site.Field("StepNextButtonButton"));
+            site.Get("Account/Register.aspx?ReturnUrl=" + WebUtility.UrlEncode("http://ailleurs.exemple/"))
+                .CreateUser(WebSite.NewUserName(), Password);
 
             Assert.Equal("127.0.0.1", site.Uri.Host);
             Assert.Equal("/", site.Uri.AbsolutePath);
@@ -136,14 +130,7 @@ namespace Norrania.Tests
             WebSite.MakeAdmin(adminName);
             string userName = WebSite.NewUserName();
 
-            admin.Get("Security/addUser.aspx");
-            admin.Post(new Dictionary<string, string>
-            {
-                { admin.Field("UserName"), userName },
-                { admin.Field("$Password"), Password },
-                { admin.Field("ConfirmPassword"), Password },
-                { admin.Field("Email"), userName + "@exemple.fr" }
-            }, admin.Field("StepNextButtonButton"));
+            admin.Get("Security/addUser.aspx").CreateUser(userName, Password);
             Assert.Contains(adminName, admin.Html);
             Assert.Contains("Se déconnecter", new WebSite().SignIn(userName, Password).Html);
 
