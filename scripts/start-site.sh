@@ -1,10 +1,13 @@
 #!/usr/bin/env bash
 # Starts the site as the Azure web role would run it: the SQL Server stand-in (with the projects
 # schema), fastcgi-mono-server4 with the built site, and nginx in front; prints the site's address
-# and runs until stopped (Ctrl-C), then stops what it started. Build first (scripts/test.sh or
-# dotnet build Norrania.sln). The role setting ProjectsDb is passed as an environment variable.
+# and runs until stopped (Ctrl-C), then stops what it started. Installs what is missing
+# (scripts/setup.sh) and builds first. The role setting ProjectsDb is passed as an environment
+# variable.
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
+"$root/scripts/setup.sh"
+dotnet build "$root/Norrania.sln" -nologo -v q
 site="$root/002_NorraniaWebApp/src"
 
 SQL_PORT=${SQL_PORT:-1433}
