@@ -95,11 +95,11 @@ namespace Norrania.Tests
             WebSite admin = WebSite.Register(adminName, Password);
             WebSite.MakeAdmin(adminName);
 
-            Assert.DoesNotContain("Detail.aspx", new WebSite().Get("Projects/List.aspx").Html);
-            user.Get("Projects/List.aspx");
+            Assert.DoesNotContain("Detail.aspx", new WebSite().Get("Projects/Lists.aspx").Html);
+            user.Get("Projects/Lists.aspx");
             Assert.Contains(mine.FriendlyName, user.Html);
             Assert.DoesNotContain(other.FriendlyName, user.Html);
-            admin.Get("Projects/List.aspx");
+            admin.Get("Projects/Lists.aspx");
             Assert.Contains(mine.FriendlyName, admin.Html);
             Assert.Contains(other.FriendlyName, admin.Html);
         }
@@ -116,9 +116,9 @@ namespace Norrania.Tests
             member.Get("Projects/Detail.aspx?id=" + project.Id);
             Assert.Contains(project.SharedKey, member.Html);
             stranger.Get("Projects/Detail.aspx?id=" + project.Id);
-            Assert.EndsWith("/Projects/List.aspx", stranger.Uri.AbsolutePath);
+            Assert.EndsWith("/Projects/Lists.aspx", stranger.Uri.AbsolutePath);
             Assert.DoesNotContain(project.SharedKey, stranger.Html);
-            Assert.EndsWith("/Projects/List.aspx", new WebSite().Get("Projects/Detail.aspx?id=" + project.Id).Uri.AbsolutePath);
+            Assert.EndsWith("/Projects/Lists.aspx", new WebSite().Get("Projects/Detail.aspx?id=" + project.Id).Uri.AbsolutePath);
         }
 
         [Fact]

@@ -28,26 +28,26 @@ namespace Norrania.WebApp.Projects
             var membershipUser = System.Web.Security.Membership.GetUser();
             // Response.Redirect ends the request by default, so later lines do not run after it.
             if (membershipUser == null)
-                Response.Redirect("List.aspx");
+                Response.Redirect("Lists.aspx");
 
             //Id passé en querystring?
             if (!Request.QueryString.AllKeys.Contains("id"))
             {
-                Response.Redirect("List.aspx");
+                Response.Redirect("Lists.aspx");
             }
 
             //on récupère l'Id utilisateur
             var userId = GetUserId();
             if (!userId.HasValue)
             {
-                Response.Redirect("List.aspx");
+                Response.Redirect("Lists.aspx");
             }
 
             //Id projet valide?
             Guid projectId;
             if (!Guid.TryParse(Request.QueryString["id"], out projectId))
             {
-                Response.Redirect("List.aspx");
+                Response.Redirect("Lists.aspx");
             }
 
             var service = new ProjectService(true);
@@ -55,7 +55,7 @@ namespace Norrania.WebApp.Projects
             //l'utilisateur a les droits sur ce projet?
             if (!service.IsUserInProject(userId.Value, projectId) && !User.IsInRole("admin"))
             {
-                Response.Redirect("List.aspx");
+                Response.Redirect("Lists.aspx");
             }
 
             //On charge le projet
