@@ -22,8 +22,8 @@ namespace Norrania.Services {
 
         public AzureUser LoadUser() {
             // Writing a blank user first means the repository always finds a file to read on first
-            // run.
-            if (!File.Exists(this.FileName)) Save(new AzureUser());
+            // run. An injected repository has no file name here and is read as it is.
+            if (this.FileName != null && !File.Exists(this.FileName)) Save(new AzureUser());
             return _repository.LoadUser();
         }
 

@@ -86,7 +86,7 @@ namespace Norrania.Services
                 return true;
 
             // The container name should be between 3 and 63 characters in length
-            return Regex.IsMatch(containerName, "^[a-z0-9](([a-z0-9\\-[^\\-])){1,61}[a-z0-9]$");
+            return Regex.IsMatch(containerName, "^(?!.*--)[a-z0-9][a-z0-9\\-]{1,61}[a-z0-9]$");
         }
 
         public IEnumerable<AzureSyncProject> LoadAll()

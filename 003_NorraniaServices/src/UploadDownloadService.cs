@@ -126,7 +126,6 @@ namespace Norrania.Services
                     Directory.CreateDirectory(directoryName);
                 // The copy overwrites an existing local file.
                 File.Copy(tempFile, targetFile, true);
-                File.Delete(tempFile);
                 blob.FetchAttributes();
                 blob.Metadata["LastModifiedUtcTicks"] = File.GetLastWriteTimeUtc(targetFile).Ticks.ToString();
                 blob.SetMetadata();
@@ -141,6 +140,10 @@ namespace Norrania.Services
                     throw new ApplicationException(MainResources.UploadDownloadService_AccesConcurrentiel, exc);
 
                 throw;
+            }
+            finally
+            {
+                File.Delete(tempFile);
             }
         }
 

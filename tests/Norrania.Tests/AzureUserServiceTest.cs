@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Norrania.Entities;
+using Norrania.Repositories.Files;
 using Norrania.Services;
 using Xunit;
 
@@ -40,6 +41,19 @@ namespace Norrania.Tests
             Assert.Equal(project.LocalFolder, loaded.LocalFolder);
             Assert.Equal(project.SyncMaster, loaded.SyncMaster);
             File.Delete(service.FileName);
+        }
+
+        [Fact]
+        public void LoadThroughAnInjectedRepositoryKeepsTheSavedUser()
+        {
+            string fileName = Path.GetTempFileName();
+            var repository = new AzureUserDataContractRepository(fileName);
+            var user = new AzureUser();
+            user.Projects.Add(new AzureSyncProject { Id = Guid.NewGuid() });
+            repository.Save(user);
+
+            Assert.Single(new AzureUserService(repository).LoadUser().Projects);
+            File.Delete(fileName);
         }
     }
 }
