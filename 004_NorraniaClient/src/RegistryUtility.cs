@@ -13,29 +13,31 @@ namespace NorraniaClient
 
             // Writable open of the per-user Run key; if the key is absent nothing is written. The
             // stored value is this assembly's path, which Windows starts at logon.
-            var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+            using (var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+            {
+                if (key == null)
+                    return;
 
-            if (key == null)
-                return;
-
-            if (!show)
-                key.DeleteValue(Regkeyname, false);
-            else
-                key.SetValue(Regkeyname, asm.Location);
+                if (!show)
+                    key.DeleteValue(Regkeyname, false);
+                else
+                    key.SetValue(Regkeyname, asm.Location);
+            }
         }
 
         public static bool GetWindowsStartValue()
         {
-            var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+            using (var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+            {
+                if (key == null)
+                    return false;
 
-            if (key == null)
-                return false;
+                var value = key.GetValue(Regkeyname);
 
-            var value = key.GetValue(Regkeyname);
-
-            // Reads as enabled only when the stored path equals the current assembly location, so
-            // a moved executable reads as disabled.
-            return value != null && value.ToString() == Assembly.GetExecutingAssembly().Location;
+                // Reads as enabled only when the stored path equals the current assembly location,
+                // so a moved executable reads as disabled.
+                return value != null && value.ToString() == Assembly.GetExecutingAssembly().Location;
+            }
         }
     }
 }

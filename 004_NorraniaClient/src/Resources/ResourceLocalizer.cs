@@ -28,7 +28,9 @@ namespace NorraniaClient.Resources
                 // The table is cleared only after the stream is found. A parse failure after this
                 // point leaves the table empty or partly filled.
                 _appStrings.Clear();
-                XDocument xDoc = XDocument.Load(resourceStream.Stream);
+                XDocument xDoc;
+                using (resourceStream.Stream)
+                    xDoc = XDocument.Load(resourceStream.Stream);
                 IEnumerable<XElement> ressources = xDoc.Element("Resources").Elements("Resource");
                 foreach (XElement ressource in ressources)
                 {

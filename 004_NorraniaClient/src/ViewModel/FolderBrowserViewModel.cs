@@ -63,7 +63,7 @@ namespace NorraniaClient.ViewModel
                 this,
                 message =>
                     {
-                        // The full path lets RootFolder be compared by exact string with
+                        // The full path lets RootFolder be compared as a string with
                         // CurrentItem.FullName when deciding whether moving up is allowed. A
                         // relative LocalFolder resolves against the process current directory.
                         RootFolder = Path.GetFullPath(message.Project.LocalFolder);
@@ -155,17 +155,18 @@ namespace NorraniaClient.ViewModel
                 return;
 
             MarkWorking(ResourceLocalizer.Current["FolderBrowserViewModel_AnalyseEnCours"]); // Analyse en cours
+            var currentItem = CurrentItem;
 
             Task.Factory.StartNew<IEnumerable<FolderBrowserItem>>(
                 () =>
                     {
                         // Directories come first, then files, each in the order the file system
                         // returns them. All items share RootFolder as base.
-                        var result = Directory.GetDirectories(CurrentItem.FullName)
+                        var result = Directory.GetDirectories(currentItem.FullName)
                                               .Select(folderName => new FolderBrowserItem(RootFolder, folderName))
                                               .ToList();
                         result.AddRange(
-                            Directory.GetFiles(CurrentItem.FullName)
+                            Directory.GetFiles(currentItem.FullName)
                                          .Select(file => new FolderBrowserItem(RootFolder, file)));
 
                         return result;
@@ -174,7 +175,10 @@ namespace NorraniaClient.ViewModel
                     (task) =>
                         {
                             // On failure the list becomes null, not empty. The text shows the
-                            // first inner exception of the AggregateException.
+                            // first inner exception of the AggregateException. A listing of a
+                            // folder that is no longer the current one is dropped.
+                            if (currentItem != CurrentItem)
+                                return;
                             if (!task.IsFaulted)
                             {
                                 // Runs on the captured context, so the bound collection is
@@ -216,7 +220,7 @@ namespace NorraniaClient.ViewModel
             }
 
             // Goes one level up with Path.GetDirectoryName. The can-execute check stops this once
-            // CurrentItem.FullName equals RootFolder exactly.
+            // CurrentItem.FullName equals RootFolder, trailing separators aside.
             var newItem = new FolderBrowserItem(RootFolder, Path.GetDirectoryName(CurrentItem.FullName));
             CurrentItem = newItem;
         }
@@ -224,7 +228,7 @@ namespace NorraniaClient.ViewModel
         public bool CanExecuteMoveUpFolderCommand()
         {
             return RootFolder != null && CurrentItem != null
-                   && RootFolder != CurrentItem.FullName;
+                   && RootFolder.TrimEnd(Path.DirectorySeparatorChar) != CurrentItem.FullName.TrimEnd(Path.DirectorySeparatorChar);
         }
 
         public ICommand CurrentFolderChangedCommand
