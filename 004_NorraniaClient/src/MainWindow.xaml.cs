@@ -99,7 +99,7 @@ namespace NorraniaClient {
             // properties are ignored.
             if(message == null || message.Sender == null ||
                message.Sender.GetType() != typeof(AzureSyncProjectViewModel) || 
-               message.PropertyName != "IsWorking") {
+               message.PropertyName != WorkingViewModelBase.IsWorkingPropertyName) {
                 return;
             }
 
