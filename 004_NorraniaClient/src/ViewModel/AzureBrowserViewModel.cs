@@ -10,12 +10,9 @@ using Norrania.Entities;
 using Norrania.Services.Synchronizers;
 using NorraniaClient.Messaging;
 using NorraniaClient.Resources;
-using CloudStorageAccount = Microsoft.WindowsAzure.CloudStorageAccount;
-using StorageCredentialsAccountAndKey = Microsoft.WindowsAzure.StorageCredentialsAccountAndKey;
-using CloudBlobClient = Microsoft.WindowsAzure.StorageClient.CloudBlobClient;
+using Microsoft.WindowsAzure;
 using System.Threading.Tasks;
 using System.Diagnostics;
-using StorageClient = Microsoft.WindowsAzure.StorageClient;
 using Microsoft.WindowsAzure.StorageClient;
 
 namespace NorraniaClient.ViewModel
@@ -119,12 +116,12 @@ namespace NorraniaClient.ViewModel
                     IEnumerable<IListBlobItem> blobItems = CurrentItem == null ? container.ListBlobs().ToList() : container.GetDirectoryReference(CurrentItem.RelativePath).ListBlobs().ToList();
                     var list = new List<AzureBrowserItem>();
                     // Folders are added before files, so they show first.
-                    foreach (var item in blobItems.Where(item => item.GetType() == typeof(CloudBlobDirectory)).Select(item => item))
+                    foreach (var item in blobItems.Where(item => item.GetType() == typeof(CloudBlobDirectory)))
                     {
                         list.Add(AzureBrowserItem.CreateFolder(item.Container.Uri, item.Uri));
                     }
 
-                    foreach (var item in blobItems.Where(item => item.GetType() != typeof(CloudBlobDirectory)).Select(item => item))
+                    foreach (var item in blobItems.Where(item => item.GetType() != typeof(CloudBlobDirectory)))
                     {
                         AzureBlobSyncItem file = sync.CreateSyncItem(item.Uri.ToString());
                         // Blobs for which no sync item can be built are left out of the list.
