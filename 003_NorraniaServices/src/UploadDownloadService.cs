@@ -42,8 +42,7 @@ namespace Norrania.Services
 
                 using (RegistryKey rkey = Registry.ClassesRoot.OpenSubKey(@"MIME\Database\Content Type"))
                 {
-                    var mimes = rkey.GetSubKeyNames();
-                    foreach (string mime in mimes)
+                    foreach (string mime in rkey.GetSubKeyNames())
                     {
                         using (RegistryKey extension = rkey.OpenSubKey(mime))
                         {

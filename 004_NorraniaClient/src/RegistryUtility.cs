@@ -9,8 +9,6 @@ namespace NorraniaClient
 
        public static void SetWindowsStartValue(bool show)
         {
-            var asm = Assembly.GetExecutingAssembly();
-
             // Writable open of the per-user Run key; if the key is absent nothing is written. The
             // stored value is this assembly's path, which Windows starts at logon.
             using (var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
@@ -21,7 +19,7 @@ namespace NorraniaClient
                 if (!show)
                     key.DeleteValue(Regkeyname, false);
                 else
-                    key.SetValue(Regkeyname, asm.Location);
+                    key.SetValue(Regkeyname, Assembly.GetExecutingAssembly().Location);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using Norrania.Entities;
-using Norrania.Repositories;
 
 namespace Norrania.Repositories.Files
 {
@@ -41,8 +40,7 @@ namespace Norrania.Repositories.Files
             using (var reader = new FileStream(_fileName, FileMode.Open, FileAccess.Read))
             {
                 var serializer = new DataContractSerializer(typeof(AzureUser));
-                var user = (AzureUser)serializer.ReadObject(reader);
-                return user;
+                return (AzureUser)serializer.ReadObject(reader);
             }
         }
     }

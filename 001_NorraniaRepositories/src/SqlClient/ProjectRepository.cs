@@ -252,7 +252,7 @@ namespace Norrania.Repositories.SqlClient
         /// </summary>
         private static AzureSyncProject GetFromReader(IDataReader reader)
         {
-            var project = new AzureSyncProject
+            return new AzureSyncProject
             {
                 Id = (Guid)reader["Id"],
                 FriendlyName = (string)reader["FriendlyName"],
@@ -260,8 +260,6 @@ namespace Norrania.Repositories.SqlClient
                 SharedKey = (string)reader["SharedKey"],
                 ContainerName = (string)reader["ContainerName"]
             };
-
-            return project;
         }
     }
 }

@@ -17,8 +17,7 @@ namespace NorraniaClient.View
                     String filePath = null;
                     using (FolderBrowserDialog folderDialog = new FolderBrowserDialog())
                     {
-                        DialogResult result = folderDialog.ShowDialog();
-                        if (result == System.Windows.Forms.DialogResult.OK)
+                        if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             filePath = folderDialog.SelectedPath;
                         }

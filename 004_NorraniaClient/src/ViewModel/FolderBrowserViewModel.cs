@@ -221,8 +221,7 @@ namespace NorraniaClient.ViewModel
 
             // Goes one level up with Path.GetDirectoryName. The can-execute check stops this once
             // CurrentItem.FullName equals RootFolder, trailing separators aside.
-            var newItem = new FolderBrowserItem(RootFolder, Path.GetDirectoryName(CurrentItem.FullName));
-            CurrentItem = newItem;
+            CurrentItem = new FolderBrowserItem(RootFolder, Path.GetDirectoryName(CurrentItem.FullName));
         }
 
         public bool CanExecuteMoveUpFolderCommand()

@@ -87,8 +87,7 @@ namespace NorraniaClient.ViewModel
         public void ExecuteShowAccountEditorView()
         {
             if (!CanExecuteShowAccountEditorView()) return;
-            var msg = new NavigateToMessage(ApplicationView.AccountEditorView);
-            Messenger.Default.Send(msg);
+            Messenger.Default.Send(new NavigateToMessage(ApplicationView.AccountEditorView));
         }
         public bool CanExecuteShowAccountEditorView()
         {
