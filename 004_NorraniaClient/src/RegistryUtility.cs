@@ -7,7 +7,7 @@ namespace NorraniaClient
     {
         public const string Regkeyname = "NorraniaClient";
 
-       public static void SetWindowsStartValue(bool show)
+       public static void SetWindowsStartValue(bool startWithWindows)
         {
             // Writable open of the per-user Run key; if the key is absent nothing is written. The
             // stored value is this assembly's path, which Windows starts at logon.
@@ -16,7 +16,7 @@ namespace NorraniaClient
                 if (key == null)
                     return;
 
-                if (!show)
+                if (!startWithWindows)
                     key.DeleteValue(Regkeyname, false);
                 else
                     key.SetValue(Regkeyname, Assembly.GetExecutingAssembly().Location);
